@@ -118,13 +118,15 @@ namespace ObroVik {
 				break;
 
 			case ParamType.FloatRange:
-				value = newValue.PlayerPrefToVector2();
+				Vector2 range = newValue.PlayerPrefToVector2();
+				value = new FloatRange(range.x, range.y);
 				input.text = ((FloatRange)value).min.ToString();
 				input2.text = ((FloatRange)value).max.ToString();
 				break;
 
 			case ParamType.IntRange:
-				value = newValue.PlayerPrefToVector2();
+				Vector2 intRange = newValue.PlayerPrefToVector2();
+				value = new IntRange((int)intRange.x, (int)intRange.y);
 				input.text = ((IntRange)value).min.ToString();
 				input2.text = ((IntRange)value).max.ToString();
 				break;

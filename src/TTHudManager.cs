@@ -22,9 +22,6 @@ namespace ObroVik {
         public NetworkCheck networkCheck;
         private PSDKWrapper psdk;
 
-        [NonSerialized]
-        public TTDebugManager debugManager;
-
         [Header("Main Huds")]
         public RectTransform mainScreen;
         public RectTransform gameScreen;
@@ -891,7 +888,7 @@ namespace ObroVik {
         }
 
         public void DebugResetAppButtonClicked() {
-            
+            HandleReturnFromBackgroundRestartApp();
         }
         
         public void DebugActionButtonClicked(string action) {

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace ObroVik
+{
+	[Serializable]
+	public class AchivCategoryData
+	{
+		public List<AchivData> achivs = new List<AchivData>();
+	}
+}
