@@ -31,7 +31,8 @@ namespace ObroVik.Host
             TTHudManager hud = Add<TTHudManager>(gameManager);
             hud.inputListener = Add<InputListener>(gameManager);
             hud.networkCheck = Add<NetworkCheck>(gameManager);
-            hud.performanceLevelController = Add<PerformanceLevelController>(gameManager);
+            PerformanceLevelController performance = Add<PerformanceLevelController>(gameManager);
+            hud.performanceLevelController = performance;
 
             GameObject services = Obj("GameServices");
             Add<TTGameFlow>(services);
@@ -60,7 +61,7 @@ namespace ObroVik.Host
             Camera camera = Add<Camera>(cameraGO);
             camera.orthographic = true;
             camera.orthographicSize = 10;
-            CameraController2 cameraController = Add<CameraController2>(cameraGO);
+            Add<CameraController2>(cameraGO);
             BloomOptimized bloom = Add<BloomOptimized>(cameraGO);
             bloom.threshold = 1.5f;
 
@@ -88,7 +89,7 @@ namespace ObroVik.Host
             GameObject debugPanel = Obj("DebugPanel", menuHud);
             hud.debugDialog = debugPanel;
             GameObject debugContent = Obj("DebugContent", Obj("Viewport", Obj("ParamsScroll", debugPanel)));
-            TTDebugManager debugManager = Add<TTDebugManager>(debugContent);
+            Add<TTDebugManager>(debugContent);
 
             GameObject speedPanel = Obj("gameSpeedDropListPanel", debugPanel);
             DropDownPanelController speedPanelController = Add<DropDownPanelController>(speedPanel);
@@ -197,6 +198,10 @@ namespace ObroVik.Host
             GameObject reviveCounterGO = Obj("ReviveCountdown", reviveHud);
             ReviveCountdownProgressBar reviveCounter = Add<ReviveCountdownProgressBar>(reviveCounterGO);
             hud.reviveCounter = reviveCounter;
+            reviveCounter.hudManager = hud;
+            reviveCounter.duration = 5;
+            reviveCounter.countText = Label("ReviveCountText", reviveCounterGO, "");
+            reviveCounter.fillBar = Sprite("ReviveCountFill", reviveCounterGO).transform;
 
             hud.tapAfterRVHud = Obj("TapAfterRVHud", gameScreen);
             hud.blackFaderForRunStart = Obj("BlackFaderForRunStart", gameScreen);
@@ -285,6 +290,12 @@ namespace ObroVik.Host
             ball.horizontalStateText = ballHorizontalText;
             ball.verticalStateText = ballVerticalText;
             platform.ball = ball;
+            trajectory.ball = ball;
+            trajectory.tutorial = tutorial;
+            trajectory.timeStep = 0.05f;
+            visualEffects.normalHitEffect = Obj("NormalHitEffect", ballGO);
+            visualEffects.perfectHitEffect = Obj("PerfectHitEffect", ballGO);
+            visualEffects.jumpEffect = Obj("JumpEffect", ballGO);
 
             ballTrail.trailRenderer = trail;
             ballTrail.trailTimeCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
@@ -340,6 +351,7 @@ namespace ObroVik.Host
             floor.floorLineLightPrefab = FloorLinePrefab("FloorLineLight", floorTilePrefab);
             parts = sceneParts;
             combo.floorManager = floor;
+            performance.floorManager = floor;
 
             // ---------------------------------------------------------------- world: spectrum
             GameObject spectrumGO = Obj("Spectrum", null, 0, -8);
@@ -353,6 +365,7 @@ namespace ObroVik.Host
             spectrum.spectrumLinePrefab = SpectrumLinePrefab();
             parts = sceneParts;
             combo.spectrumManager = spectrum;
+            performance.spectrumManager = spectrum;
 
             // ---------------------------------------------------------------- world: sky, background
             GameObject skyGO = Obj("Sky", null, 0, 12);
@@ -367,9 +380,6 @@ namespace ObroVik.Host
             background.camera = camera;
             Add<SpriteRenderer>(Obj("BackgroundTile1", backgroundGO, 0, 0)).transform.localScale = new Vector3(20, 40, 1);
             Add<SpriteRenderer>(Obj("BackgroundTile2", backgroundGO, 20, 0)).transform.localScale = new Vector3(20, 40, 1);
-
-            // ---------------------------------------------------------------- the other helper's classes
-            WireHelpers(hud, debugManager, reviveCounter, cameraController, visualEffects, trajectory, audio);
 
             // Inactive from the start (found later through their parents).
             debugPanel.SetActive(false);
@@ -495,17 +505,14 @@ namespace ObroVik.Host
             element.comboGO = Sprite(name + "Combo", go);
         }
 
+        /// <summary>One blank clip per SoundId, named after it.</summary>
         static ScriptableSounds Sounds()
         {
             ScriptableSounds sounds = ScriptableObject.CreateInstance<ScriptableSounds>();
-            // TODO: one entry per SoundId, when the data helper's class exists.
+            sounds.sounds = new List<SoundData>();
+            foreach (SoundId id in Enum.GetValues(typeof(SoundId)))
+                sounds.sounds.Add(new SoundData { soundName = id.ToString(), soundId = id, clip = Clip(id.ToString(), 0.5f) });
             return sounds;
-        }
-
-        static void WireHelpers(TTHudManager hud, TTDebugManager debugManager, ReviveCountdownProgressBar reviveCounter,
-            CameraController2 cameraController, BallVisualEffects visualEffects, BallTrajectory trajectory, TTAudioManager audio)
-        {
-            // TODO: fields of the other helper's classes, once written.
         }
 
         // ==================================================================== helpers
@@ -621,7 +628,7 @@ namespace ObroVik.Host
             if (typeof(ScriptableObject).IsAssignableFrom(type))
                 return type.IsAbstract ? null : ScriptableObject.CreateInstance(type);
             if (!type.IsAbstract && !type.IsInterface && type.GetConstructor(Type.EmptyTypes) != null
-                && (type.IsSerializable || type.Assembly == engine))
+                && (type.IsDefined(typeof(SerializableAttribute), false) || type.Assembly == engine))
                 return Activator.CreateInstance(type);
             return null;
         }

@@ -57,7 +57,10 @@ namespace ObroVik.Host
                 {
                     Report(e);
                 }
+                quitting |= EngineHost.QuitRequested;
             }
+            // As the player does when the application quits.
+            PlayerPrefs.Save();
             return 0;
         }
 

@@ -21,13 +21,13 @@ namespace ObroVik
 		public bool showBG = true;
 		public int tutorialBounceRounds = 2;
 		[DebugHide]
-		public AnimationCurve tutorialBallSpeed = new AnimationCurve(new Keyframe(0, 1.5f), new Keyframe(1, 6f));
+		public AnimationCurve tutorialBallSpeed = new AnimationCurve(new Keyframe(0, 2f), new Keyframe(1, 8f));
 
 		[Header("Ball")]
 		public float ballGravityScale = 2f;
 		public Vector2 ballStartVelocity = new Vector2(0, -2f);
-		public FloatRange vyNormalBounce = new FloatRange(15f, 18f);
-		public FloatRange vyPerfectBounce = new FloatRange(17f, 22f);
+		public FloatRange vyNormalBounce = new FloatRange(17f, 20f);
+		public FloatRange vyPerfectBounce = new FloatRange(19f, 23f);
 		[DebugHint("x speed from the left to the right end of the centre")]
 		public FloatRange xVelocityRange = new FloatRange(-1f, 5f);
 		[DebugHint("y speed added from an edge to a centre hit")]
@@ -57,9 +57,9 @@ namespace ObroVik
 		[Header("Score")]
 		[DebugHide]
 		public List<int> scoreLineValues = new List<int> { 1, 2, 4, 8, 16, 32, 64, 128, 256, 512 };
-		public float scoreLinesOffset = 2f;
-		public float scoreLineInterval = 0.8f;
-		public float scoreLineIntervalIncrement = 0.05f;
+		public float scoreLinesOffset = 8.8f;
+		public float scoreLineInterval = 0.45f;
+		public float scoreLineIntervalIncrement = 0.02f;
 		public int perfectBouncesForCombo = 3;
 		public int comboScoreFactor = 10;
 
