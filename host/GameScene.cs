@@ -157,8 +157,8 @@ namespace ObroVik.Host
             GameObject gameHud = Obj("GameHud", gameScreen);
             hud.gameHud = gameHud;
             hud.gameScoreText = Label("GameScoreText", gameHud, "0");
-            hud.gameBestScoreText = Label("BestScoreText", gameHud, "0");
-            hud.gameBestScoreIcon = Obj("BestScoreIcon", gameHud);
+            hud.gameBestScoreText = Label("BestScoreText", gameScreen, "0");
+            hud.gameBestScoreIcon = Obj("BestScoreIcon", gameScreen);
             hud.pauseButton = Obj("PauseButton", gameHud);
             hud.scoreColor = Color.white;
             hud.bestScoreColor = Color.yellow;
