@@ -81,8 +81,8 @@ namespace ObroVik.Host
                     RunFrames(1);
                     return true;
                 case "click":
-                    if (args.Length < 1 || args.Length > 2) { Console.WriteLine("error: usage: click NAME [ARG]"); return true; }
-                    Click(args[0], args.Length > 1 ? args[1] : null);
+                    if (args.Length < 1) { Console.WriteLine("error: usage: click NAME [ARG...]"); return true; }
+                    Click(args[0], args.Skip(1).ToArray());
                     return true;
                 case "toggle":
                     if (args.Length != 2 || !ParseBool(args[1], out bool on)) { Console.WriteLine("error: usage: toggle NAME on|off"); return true; }
@@ -176,9 +176,9 @@ namespace ObroVik.Host
 
         /// <summary>
         /// A UI button, toggle or drop-down: the public method NAME of a scene component, active
-        /// objects first, called with ARG converted to its parameter type.
+        /// objects first, called with its ARGs converted to the parameter types.
         /// </summary>
-        static void Click(string method, string arg)
+        static void Click(string method, string[] args)
         {
             MonoBehaviour[] all = Object.FindObjectsOfType<MonoBehaviour>(true);
             IEnumerable<MonoBehaviour> ordered = all.Where(b => b.gameObject.activeInHierarchy)
@@ -190,12 +190,8 @@ namespace ObroVik.Host
                     if (m.Name != method)
                         continue;
                     ParameterInfo[] ps = m.GetParameters();
-                    object[] values;
-                    if (arg == null && ps.Length == 0)
-                        values = new object[0];
-                    else if (arg != null && ps.Length == 1 && Convert(arg, ps[0].ParameterType, out object value))
-                        values = new[] { value };
-                    else
+                    object[] values = new object[ps.Length];
+                    if (ps.Length != args.Length || Enumerable.Range(0, ps.Length).Any(i => !Convert(args[i], ps[i].ParameterType, out values[i])))
                         continue;
                     try
                     {
@@ -208,7 +204,7 @@ namespace ObroVik.Host
                     return;
                 }
             }
-            Console.WriteLine("error: no scene component has a public method " + method + (arg == null ? "()" : "(" + arg + ")"));
+            Console.WriteLine("error: no scene component has a public method " + method + "(" + string.Join(", ", args) + ")");
         }
 
         static bool Convert(string text, Type type, out object value)

@@ -42,6 +42,12 @@ namespace ObroVik.Tests
 			}
 		}
 
+		/// <summary>The state lines that `screen` printed (state=... runState=... menuState=...), in order.</summary>
+		public static string[] States(string output)
+		{
+			return output.Split('\n').Where(l => l.StartsWith("state=")).Select(l => l.Trim()).ToArray();
+		}
+
 		/// <summary>The value of the first PlayerPrefs entry of that name, or null.</summary>
 		public string Pref(string name)
 		{
