@@ -73,7 +73,7 @@ namespace ObroVik
         public override void OnRunContinue()
         {
             Time.timeScale = pausedTimeScale;
-            Time.fixedDeltaTime = pausedFixedTimeScale;
+            Time.fixedDeltaTime = baseFixedTimeScale * pausedTimeScale;
         }
 
         public void SetAttachTimeScale()
