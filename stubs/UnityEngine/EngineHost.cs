@@ -249,8 +249,7 @@ namespace UnityEngine
 			if (m == null) return;
 			try
 			{
-				object result = m.Invoke(b, args);
-				if (result is IEnumerator routine) b.StartCoroutine(routine);
+				m.Invoke(b, args);
 			}
 			catch (TargetInvocationException e)
 			{

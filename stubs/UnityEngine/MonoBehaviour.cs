@@ -17,17 +17,14 @@ namespace UnityEngine
 
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal readonly Stack<IEnumerator> routines = new Stack<IEnumerator>();
-		internal bool done;
+		internal IEnumerator routine;
 		internal int yieldFrame;
 		internal float resumeAt;
-		internal Func<bool> waitFor;
 	}
 
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -43,8 +40,7 @@ namespace UnityEngine
 		/// </summary>
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			Coroutine co = new Coroutine();
-			co.routines.Push(routine);
+			Coroutine co = new Coroutine { routine = routine };
 			coroutines.Add(co);
 			Step(co);
 			return co;
@@ -52,19 +48,11 @@ namespace UnityEngine
 
 		public void StopCoroutine(Coroutine routine)
 		{
-			if (routine == null) return;
-			routine.done = true;
 			coroutines.Remove(routine);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			StopCoroutine(coroutines.FirstOrDefault(c => c.routines.Contains(routine)));
 		}
 
 		public void StopAllCoroutines()
 		{
-			foreach (Coroutine co in coroutines) co.done = true;
 			coroutines.Clear();
 		}
 
@@ -78,8 +66,6 @@ namespace UnityEngine
 
 		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.Key == methodName); }
 
-		public bool IsInvoking(string methodName) { return invokes.Any(i => i.Key == methodName); }
-
 		/// <summary>Once a frame, after Update: due invokes, then coroutines whose wait is over.</summary>
 		internal void Tick()
 		{
@@ -91,48 +77,31 @@ namespace UnityEngine
 			}
 			foreach (Coroutine co in coroutines.ToList())
 			{
-				if (co.done || co.yieldFrame >= Time.frameCount || co.resumeAt > Time.time) continue;
-				if (co.waitFor != null && !co.waitFor()) continue;
-				Step(co);
+				if (coroutines.Contains(co) && co.yieldFrame < Time.frameCount && co.resumeAt <= Time.time) Step(co);
 			}
 		}
 
+		/// <summary>Runs the routine to its next yield: null or 0 waits a frame, WaitForSeconds its time.</summary>
 		void Step(Coroutine co)
 		{
-			co.waitFor = null;
-			co.resumeAt = 0;
 			co.yieldFrame = Time.frameCount;
-			while (!co.done && co.routines.Count > 0)
+			bool more;
+			try
 			{
-				bool more;
-				try
-				{
-					more = co.routines.Peek().MoveNext();
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-					more = false;
-					co.routines.Clear();
-				}
-				if (!more)
-				{
-					if (co.routines.Count > 0) co.routines.Pop();
-					continue;
-				}
-				object current = co.routines.Peek().Current;
-				if (current is IEnumerator nested)
-				{
-					co.routines.Push(nested);
-					continue;
-				}
-				if (current is WaitForSeconds wait) co.resumeAt = Time.time + wait.seconds;
-				else if (current is AsyncOperation op) co.waitFor = () => op.isDone;
-				else if (current is Coroutine other) co.waitFor = () => other.done;
+				more = co.routine.MoveNext();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+				more = false;
+			}
+			if (!more)
+			{
+				coroutines.Remove(co);
 				return;
 			}
-			co.done = true;
-			coroutines.Remove(co);
+			WaitForSeconds wait = co.routine.Current as WaitForSeconds;
+			co.resumeAt = wait != null ? Time.time + wait.seconds : 0f;
 		}
 	}
 }

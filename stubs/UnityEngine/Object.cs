@@ -50,19 +50,9 @@ namespace UnityEngine
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return Cloner.Clone(original, null, null, null);
-		}
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return Cloner.Clone(original, position, rotation, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return Cloner.Clone(original, null, null, parent);
+			return Cloner.Clone(original, position, rotation);
 		}
 
 		public static void Destroy(Object obj, float t = 0f)
@@ -73,12 +63,6 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object obj)
 		{
 			if (obj) EngineHost.DestroyNow(obj);
-		}
-
-		public static void DontDestroyOnLoad(Object target)
-		{
-			GameObject go = target is Component c ? c.gameObject : target as GameObject;
-			if (go) go.transform.root.gameObject.sceneName = "DontDestroyOnLoad";
 		}
 
 		public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
@@ -105,7 +89,6 @@ namespace UnityEngine
 		bool active = true;
 
 		public string tag = "Untagged";
-		public int layer;
 
 		public GameObject() : this("New Game Object") {}
 
@@ -175,8 +158,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault(); }
 
-		public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
-
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
@@ -221,11 +202,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return EngineHost.SceneObjects(false).FirstOrDefault(go => go.tag == tag);
-		}
 	}
 
 	public class Component : Object
@@ -243,8 +219,6 @@ namespace UnityEngine
 		public bool CompareTag(string value) { return go.tag == value; }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 
@@ -269,8 +243,6 @@ namespace UnityEngine
 				if (this is MonoBehaviour b) EngineHost.EnabledChanged(b);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return isEnabled && go.activeInHierarchy; } }
 	}
 
 	public class ScriptableObject : Object
@@ -291,15 +263,8 @@ namespace UnityEngine
 	/// </summary>
 	static class Cloner
 	{
-		public static T Clone<T>(T original, Vector3? position, Quaternion? rotation, Transform parent) where T : Object
+		public static T Clone<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			if (original is ScriptableObject so)
-			{
-				ScriptableObject copy = ScriptableObject.CreateInstance(so.GetType());
-				CopyFields(so, copy, new Dictionary<Object, Object>(), typeof(ScriptableObject));
-				copy.name = so.name + "(Clone)";
-				return (T)(Object)copy;
-			}
 			GameObject source = original is Component c ? c.gameObject : original as GameObject;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			EngineHost.Suspend();
@@ -307,11 +272,10 @@ namespace UnityEngine
 			root.name = source.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in map.ToList())
 			{
-				if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map, typeof(Component));
+				if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
 			}
-			if (parent != null) root.transform.SetParent(parent, false);
-			if (position.HasValue) root.transform.position = position.Value;
-			if (rotation.HasValue) root.transform.rotation = rotation.Value;
+			root.transform.position = position;
+			root.transform.rotation = rotation;
 			EngineHost.Resume();
 			return (T)map[original];
 		}
@@ -320,7 +284,6 @@ namespace UnityEngine
 		{
 			GameObject copy = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]);
 			copy.tag = source.tag;
-			copy.layer = source.layer;
 			copy.SetActive(source.activeSelf);
 			map[source] = copy;
 			map[source.transform] = copy.transform;
@@ -341,9 +304,9 @@ namespace UnityEngine
 		/// Game scripts copy public and [SerializeField] fields; the engine's own components copy
 		/// every field not marked [NonSerialized].
 		/// </summary>
-		static void CopyFields(object source, object target, Dictionary<Object, Object> map, Type stop)
+		static void CopyFields(object source, object target, Dictionary<Object, Object> map)
 		{
-			for (Type t = source.GetType(); t != null && t != stop; t = t.BaseType)
+			for (Type t = source.GetType(); t != typeof(Component); t = t.BaseType)
 			{
 				bool engineType = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

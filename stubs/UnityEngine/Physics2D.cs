@@ -28,7 +28,7 @@ namespace UnityEngine
 	/// <summary>Axis-aligned: the rotation of its transform is ignored.</summary>
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1, 1);
 
 		internal Vector2 HalfSize
 		{

@@ -130,8 +130,6 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		public Vector2 anchorMin = Vector2.zero;
-		public Vector2 anchorMax = Vector2.one;
-		public Vector2 anchoredPosition = Vector2.zero;
-		public Vector2 sizeDelta = Vector2.zero;
+		public Vector2 anchorMax = new Vector2(1, 1);
 	}
 }

@@ -5,7 +5,6 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
@@ -48,13 +47,8 @@ namespace UnityEngine.UI
 		public string text = "";
 	}
 
-	public class Selectable : MonoBehaviour
-	{
-		public bool interactable = true;
-	}
-
 	/// <summary>Setting text raises nothing; onEndEdit is what the UI raises when editing ends.</summary>
-	public class InputField : Selectable
+	public class InputField : MonoBehaviour
 	{
 		public class SubmitEvent : UnityEvent<string> {}
 
@@ -62,7 +56,7 @@ namespace UnityEngine.UI
 		[NonSerialized] public SubmitEvent onEndEdit = new SubmitEvent();
 	}
 
-	public class Toggle : Selectable
+	public class Toggle : MonoBehaviour
 	{
 		public class ToggleEvent : UnityEvent<bool> {}
 
@@ -82,7 +76,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Dropdown : Selectable
+	public class Dropdown : MonoBehaviour
 	{
 		public class OptionData
 		{
