@@ -14,7 +14,7 @@ namespace ObroVik
 		public string buildVersion;
 
 		/// <summary>
-		/// A missing asset leaves its field null and is logged.
+		/// A missing asset leaves its field null.
 		/// </summary>
 		public void LoadData(string version)
 		{
@@ -22,11 +22,6 @@ namespace ObroVik
 			generalData = TTResourceLoader.GetData<ScriptableGeneralData>("GeneralData");
 			statisticsData = TTResourceLoader.GetData<ScriptableStatisticsData>("StatisticsData");
 			psdkData = TTResourceLoader.GetData<ScriptablePSDKData>("PSDKData");
-
-			if (generalData == null || statisticsData == null || psdkData == null)
-			{
-				Debug.LogError("DataHolder: missing data asset in Resources/Data");
-			}
 		}
 	}
 }

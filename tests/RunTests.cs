@@ -26,6 +26,7 @@ namespace ObroVik.Tests
 			Assert.Equal(0, scores[0]);
 			Assert.True(scores[1] > scores[0], "the score lines give points: " + string.Join(",", scores));
 			Assert.Contains("PSDK: LogEventPlayed quit=False bounces=2 perfect%=50 ", output);
+			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("state=Menu runState=InMenu menuState=Main", HostRun.States(output)[2]);
 		}
 
