@@ -17,7 +17,6 @@ namespace UnityEngine
 
 		static int suspended;
 		static readonly List<GameObject> pending = new List<GameObject>();
-		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static double fixedAccumulator;
 
@@ -55,8 +54,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// One frame: scene loads, Start, fixed steps with physics, Update, coroutines, Invoke,
-		/// tweens, LateUpdate and the destroys of the frame.
+		/// One frame: scene loads, Start, fixed steps with physics, Update, Invoke, coroutines,
+		/// tweens and LateUpdate.
 		/// </summary>
 		public static void Frame()
 		{
@@ -79,12 +78,6 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in behaviours.ToList()) b.Tick();
 			LeanTween.Update(Time.deltaTime);
 			foreach (MonoBehaviour b in Live()) Call(b, "LateUpdate");
-			foreach (KeyValuePair<Object, float> d in destroyQueue.ToList())
-			{
-				if (d.Value > Time.time) continue;
-				destroyQueue.Remove(d);
-				DestroyNow(d.Key);
-			}
 		}
 
 		static IEnumerable<MonoBehaviour> Live()
@@ -181,31 +174,8 @@ namespace UnityEngine
 			Call(b, b.enabled ? "OnEnable" : "OnDisable");
 		}
 
-		internal static void ScheduleDestroy(Object obj, float delay)
-		{
-			destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
-		}
-
-		internal static void DestroyNow(Object obj)
-		{
-			if (obj.destroyed) return;
-			if (obj is GameObject go)
-			{
-				go.transform.SetParent(null, true);
-				DestroyTree(go);
-			}
-			else if (obj is Component c && !(c is Transform))
-			{
-				DestroyComponent(c);
-				c.gameObject.components.Remove(c);
-			}
-			else
-			{
-				obj.destroyed = true;
-			}
-		}
-
-		static void DestroyTree(GameObject go)
+		/// <summary>Destroys a root object and its children: OnDisable, then OnDestroy.</summary>
+		internal static void DestroyTree(GameObject go)
 		{
 			foreach (Transform child in go.transform) DestroyTree(child.gameObject);
 			foreach (Component c in go.components.ToList()) DestroyComponent(c);

@@ -55,14 +55,9 @@ namespace UnityEngine
 			return Cloner.Clone(original, position, rotation);
 		}
 
-		public static void Destroy(Object obj, float t = 0f)
-		{
-			if (obj) EngineHost.ScheduleDestroy(obj, t);
-		}
-
 		public static void DestroyImmediate(Object obj)
 		{
-			if (obj) EngineHost.DestroyNow(obj);
+			if (obj is GameObject go && go) EngineHost.DestroyTree(go);
 		}
 
 		public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
