@@ -51,8 +51,6 @@ namespace UnityEngine
 		public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
 		public static Color cyan { get { return new Color(0, 1, 1); } }
 		public static Color magenta { get { return new Color(1, 0, 1); } }
-
-		public override string ToString() { return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")"; }
 	}
 
 	public struct Rect

@@ -48,8 +48,6 @@ namespace UnityEngine
 
 		public override int GetHashCode() { return base.GetHashCode(); }
 
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return Cloner.Clone(original, position, rotation);
