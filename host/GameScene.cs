@@ -1,6 +1,5 @@
 // Stands in for the Game scene file: builds its objects, components, inspector values and prefabs.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: camera, renderers, animator and audio components (no rendering, no sound).
-using System;
 using System.Linq;
 
 namespace UnityEngine

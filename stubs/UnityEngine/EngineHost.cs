@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: the player loop and script messages, driven by the host (EngineHost is not Unity API).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
