@@ -338,11 +338,12 @@ public class BallController2 : TTBehaviour
         {
             if (verticalState == BallVerticalState.MoveUp || verticalState == BallVerticalState.MoveDown)
             {
-                // The trajectory preview is erased point by point as the ball passes each x. At
-                // most 51 points are handled, and never more than positionsHit holds.
+                // The trajectory preview is erased point by point as the ball passes each x in its
+                // direction of flight. At most 51 points are handled, and never more than
+                // positionsHit holds.
                 if (normalBounceNextTrajectoryIndex < 51 && normalBounceNextTrajectoryIndex < trajectory.positionsHit.Length)
                 {
-                    if (transform.position.x >= trajectory.positionsHit[normalBounceNextTrajectoryIndex].x)
+                    if (Mathf.Sign(rb.velocity.x) * (transform.position.x - trajectory.positionsHit[normalBounceNextTrajectoryIndex].x) >= 0)
                     {
                         normalBounceNextTrajectoryIndex++;
                         trajectory.EraseTrajectory(normalBounceNextTrajectoryIndex - 1);

@@ -137,7 +137,7 @@ namespace ObroVik
 			var firstLine = lines.Dequeue();
 			lines.Enqueue(firstLine);
 			// Moves the oldest line one full row width ahead and puts it at the back of the queue.
-			var x = firstLine.transform.position.x + activeLines*lineIinterval;
+			var x = firstLine.transform.localPosition.x + activeLines*lineIinterval;
 			firstLine.Reposition(x);
 		}
 

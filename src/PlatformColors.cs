@@ -82,9 +82,6 @@ namespace ObroVik
                 sideColorEffectExpire = DateTime.Now.AddSeconds(breakSideColorTime);
             }
 
-            // This overwrites the expiry set in either branch, so every flash currently lasts
-            // perfectPlatformSideColorTime.
-            sideColorEffectExpire = DateTime.Now.AddSeconds(perfectSideColorTime);
             isSideColorEffectActive = true;
         }
 

@@ -36,6 +36,7 @@ public class SceneLoader : Singleton<SceneLoader>
         _unloadCurrentScene = unloadCurrentLevel;
 
         _withTransitionOut = false;
+        _withTransitionIn = false;
         if (_withTransitionOut)
         {
         }

@@ -183,6 +183,7 @@ public class TTAudioManager : TTBehaviour
 			return;
 		}
 		
+		bgVolume = value;
 		bgAudioSources.ElementAt(0).volume = musicIsPaused ? 0 : value;
 		bgAudioSources.ElementAt(1).volume = musicIsPaused ? 0 : value;
 		comboAudioSource.volume = musicIsPaused ? 0 : 1 - value;

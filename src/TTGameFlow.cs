@@ -184,7 +184,7 @@ namespace ObroVik {
 
         public void ResumeRun() {
             state = GameState.Play;
-            runState = IngameState.Normal;
+            runState = Tutorial.IsActive ? IngameState.Tutorial : IngameState.Normal;
             CallEvent(RunEvent.Resume);
         }
 

@@ -931,9 +931,10 @@ namespace ObroVik {
         public void WatchRVForContinueDelayed()
         {
             rvReason = RVReason.ContinueGame;
-            // Passing true means that with no connection the no-internet notice appears and no
-            // video is requested.
-            if (CheckConnection(true))
+            // With no connection no video is requested: it counts as failed, so the run ends, and
+            // the no-internet notice then appears over the screen that follows, to which its OK
+            // returns.
+            if (CheckConnection(false))
             {
                 psdk.LogEventRV("REVIVE"); 
                 psdk.ShowRV().Done(result => {
@@ -943,6 +944,11 @@ namespace ObroVik {
                         OnRVFail();
                     }
                 });
+            }
+            else
+            {
+                OnRVFail();
+                CheckConnection(true);
             }
         }
         

@@ -390,6 +390,8 @@ namespace ObroVik
 			}
 			hideBanner = false;
 
+			// A delayed prompt or completion still pending belongs to the run that ends here.
+			CancelInvoke();
 			isTutorialActive = false;
 
 			step1Hud.gameObject.SetActive(false);

@@ -86,6 +86,15 @@ namespace ObroVik.Tests
 		public void SceneLoaderAnnouncesTheLoadedSceneAsReadyThenVisible()
 		{
 			Assert.Equal(new[] { "Ready Game", "Visible Game" }, game.sceneEvents);
+
+			// A transition in was asked for, and there is none to wait for.
+			UnityEngine.SceneManagement.SceneManager.RegisterSceneBuilder("Empty", () => {});
+			game.Capture(() =>
+			{
+				SceneLoader.LoadScene("Empty", false, false, true);
+				game.Frames(60);
+			});
+			Assert.Equal(new[] { "Ready Empty", "Visible Empty" }, game.sceneEvents.Skip(2));
 		}
 	}
 }

@@ -37,6 +37,18 @@ namespace ObroVik.Tests
 		}
 
 		[Fact]
+		public void WatchingWithoutAConnectionEndsTheRunBehindTheNotice()
+		{
+			string output = PastGrace().Play("click PlayButtonClicked", "wait 3.7", "network off",
+				"click WatchRVForContinueButtonClicked", "wait 0.5", "screen", "click NoInternetOkButtonClicked", "screen");
+
+			string[] states = HostRun.States(output);
+			Assert.Contains("state=Menu runState=InMenu menuState=NoInternet", states[0]);
+			Assert.Contains("menuState=GameOver", states[1]);
+			Assert.DoesNotContain("PSDK: ShowRV", output);
+		}
+
+		[Fact]
 		public void SkippingTheReviveEndsTheRunInTheMenu()
 		{
 			string output = PastGrace().Play("click PlayButtonClicked", "wait 3.7", "screen",

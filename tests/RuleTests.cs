@@ -76,5 +76,21 @@ namespace ObroVik.Tests
 			Assert.Equal(6, TTPlayerPrefs.GetInt("Stat_MaxInRow_PerfectBounces"));
 			Assert.True(TTPlayerPrefs.GetBool("Achiv_Reported_perfect_5_row"));
 		}
+
+		[Fact]
+		public void EveryComboFadesTheMusicOutFromItsFullVolume()
+		{
+			TTAudioManager audio = UnityEngine.Object.FindObjectOfType<TTAudioManager>();
+			game.Capture(() =>
+			{
+				audio.SetComboOn();
+				game.Frames(120);
+				audio.SetComboOff();
+				game.Frames(200);
+				audio.SetComboOn();
+				game.Frames(1);
+			});
+			Assert.InRange(audio.bgAudioSources[0].volume, 0.5f, 1f);
+		}
 	}
 }

@@ -33,14 +33,16 @@ namespace ObroVik.Tests
 		{
 			string output = HostRun.Returning().Play("click HowToPlayButtonClicked", "screen",
 				"click ReplayTutorialButtonClicked", "wait 0.3", "screen",
+				"click PauseButtonClicked", "click ResumeButtonClicked", "wait 0.4", "screen",
 				"click PauseButtonClicked", "click ExitFromPauseButtonClicked", "wait 0.4",
 				"click PlayButtonClicked", "screen");
 
 			string[] states = HostRun.States(output);
 			Assert.Contains("menuState=HowToPlay", states[0]);
 			Assert.Contains("state=Play runState=Tutorial", states[1]);
+			Assert.Contains("state=Play runState=Tutorial", states[2]);
 			Assert.Single(output.Split('\n'), l => l.StartsWith("PSDK: LogDDNATutorialStep 1 Start"));
-			Assert.Contains("state=Play runState=Normal", states[2]);
+			Assert.Contains("state=Play runState=Normal", states[3]);
 		}
 	}
 }
