@@ -114,9 +114,9 @@ namespace ObroVik
 				rippleEffects.SetActive(false);
 			}
 
-			if(ignoreBouncIndication == false)
+			if(!ignoreBouncIndication)
 			{
-				if(isPerfect == true)
+				if(isPerfect)
 					spectrumManager.RequirePerfectIndication();
 				else
 					spectrumManager.RequireNormalIndication();

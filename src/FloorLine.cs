@@ -58,7 +58,7 @@ namespace ObroVik
 			for(var i = 0; i < tilesCount; i ++)
 			{
 				Debug.Log("Create tile #" + i);
-				var tileGO = Instantiate(floorTilePrefab, nextPos, Quaternion.identity) as GameObject;
+				var tileGO = Instantiate(floorTilePrefab, nextPos, Quaternion.identity);
 				tileGO.transform.SetParent(transform, false);
 				tileGO.transform.eulerAngles = Vector3.zero;
 				// Local position is reset here, and InitPosition below then snaps the tile to the

@@ -124,7 +124,7 @@ namespace ObroVik
 		public void CreateAndPlaceFloorLine()
 		{
 			lastIndex++;
-			var lineGO = Instantiate(floorLinePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			var lineGO = Instantiate(floorLinePrefab, Vector3.zero, Quaternion.identity);
 			lineGO.transform.SetParent(linesParent, false);
 			var floorLine = lineGO.GetComponent<FloorLine>();
 			floorLine.Initialize(lastIndex, this);

@@ -50,10 +50,10 @@ namespace ObroVik
 				transform.localScale = scale;
 			}
 
-			var isFirstTile = (prevTile == null) ? true : false;
+			var isFirstTile = prevTile == null;
 			if(!isFirstTile)
 			{
-				var prevTileExit = isFirstTile ? Vector3.zero : prevTile.GetExit();
+				var prevTileExit = prevTile.GetExit();
 			
 
 				var myPos = transform.position;

@@ -29,7 +29,7 @@ namespace ObroVik {
 
 		void CreateAndPlaceScoreLine() {
 
-			GameObject go = Instantiate(scoreLinePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = Instantiate(scoreLinePrefab, Vector3.zero, Quaternion.identity);
 			go.transform.SetParent(transform, false);
 			ScoreLine newScoreLine = go.GetComponent<ScoreLine>();
 

@@ -91,7 +91,7 @@ namespace ObroVik {
 
 			lastIndex++;
 
-			GameObject go = Instantiate(spectrumLinePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = Instantiate(spectrumLinePrefab, Vector3.zero, Quaternion.identity);
 			go.transform.SetParent(transform, false);
 			SpectrumLine spectrumLine = go.GetComponent<SpectrumLine>();
 

@@ -199,9 +199,6 @@ namespace ObroVik
 			// lose dialog are dropped.
 			if(IsPlaying())
 			{
-				// A factor of 1 leaves the value unchanged, for example 3 stays 3.
-				value = (int)((value) * 1f);
-
                 statisticsManager.CountStat("Score", value);
 				OnScoreUpdated();
 			}

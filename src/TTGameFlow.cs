@@ -93,10 +93,9 @@ namespace ObroVik {
         }
 
         public void ReturnToPrevRunState() {
-            // The setter overwrites prevRunState, so the value is copied out first. After the call
-            // the two states have swapped.
-            IngameState temp = prevRunState;
-            RunState = temp;
+            // The setter stores the current state as the previous one, so after the call the two
+            // states have swapped.
+            RunState = prevRunState;
         }
 
         public void ForcePauseStateAtNewSession() {

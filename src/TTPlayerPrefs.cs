@@ -23,7 +23,7 @@ public class TTPlayerPrefs
 
     public static void SetBool(string name, bool value)
     {
-        PlayerPrefs.SetInt(name, value == true ? 1 : 0);
+        PlayerPrefs.SetInt(name, value ? 1 : 0);
         PlayerPrefs.Save();
     }
 
@@ -55,7 +55,7 @@ public class TTPlayerPrefs
     public static bool GetBool(string name, bool defaultValue = false)
     {
         // Any non-zero stored int reads as true.
-        return PlayerPrefs.GetInt(name, defaultValue == true ? 1 : 0) == 0 ? false : true;
+        return PlayerPrefs.GetInt(name, defaultValue ? 1 : 0) != 0;
     }
 
     public static string GetString(string name, string defaultValue = "")
@@ -79,8 +79,7 @@ public class TTPlayerPrefs
             // A non-numeric part or an out-of-range date component throws. The exception is caught
             // and the default is returned.
             var numberValues = info.Select(x => int.Parse(x)).ToArray();
-            DateTime sdt = new DateTime(numberValues[0], numberValues[1], numberValues[2], numberValues[3], numberValues[4], numberValues[5], 0);
-            return sdt;
+            return new DateTime(numberValues[0], numberValues[1], numberValues[2], numberValues[3], numberValues[4], numberValues[5], 0);
         }
         catch (Exception ex)
         {
