@@ -339,9 +339,9 @@ public class BallController2 : TTBehaviour
             if (verticalState == BallVerticalState.MoveUp || verticalState == BallVerticalState.MoveDown)
             {
                 // The trajectory preview is erased point by point as the ball passes each x in its
-                // direction of flight. At most 51 points are handled, and never more than
-                // positionsHit holds.
-                if (normalBounceNextTrajectoryIndex < 51 && normalBounceNextTrajectoryIndex < trajectory.positionsHit.Length)
+                // direction of flight. At most BallTrajectory.MaxPoints are handled, and never more
+                // than positionsHit holds.
+                if (normalBounceNextTrajectoryIndex < BallTrajectory.MaxPoints && normalBounceNextTrajectoryIndex < trajectory.positionsHit.Length)
                 {
                     if (Mathf.Sign(rb.velocity.x) * (transform.position.x - trajectory.positionsHit[normalBounceNextTrajectoryIndex].x) >= 0)
                     {

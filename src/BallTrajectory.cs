@@ -30,7 +30,7 @@ namespace ObroVik
 
 		/// <summary>
 		/// Samples the flight from the ball's position and velocity under gravity x gravityScale.
-		/// The last point lies at the launch height, unless the 51 points end before it.
+		/// The last point lies at the launch height, unless the MaxPoints points end before it.
 		/// </summary>
 		public void UpdateTrajectory()
 		{
