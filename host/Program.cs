@@ -245,7 +245,7 @@ namespace ObroVik.Host
             TTStatisticsManager stats = Object.FindObjectOfType<TTStatisticsManager>();
             string score = stats != null ? stats.GetStatValueInRun("Score").ToString(CultureInfo.InvariantCulture) : "?";
             Console.WriteLine("state=" + flow.State + " runState=" + flow.RunState + " menuState=" + flow.menuState
-                + " tutorial=" + Tutorial._Step + " timeScale=" + Time.timeScale.ToString("0.###", CultureInfo.InvariantCulture)
+                + " tutorial=" + Tutorial.CurrentStep + " timeScale=" + Time.timeScale.ToString("0.###", CultureInfo.InvariantCulture)
                 + " score=" + score);
             foreach (Text text in Object.FindObjectsOfType<Text>())
             {

@@ -126,7 +126,7 @@ public class BallController2 : TTBehaviour
 
     public void DetachFromPlatform()
     {
-        Debug.Log("=== Detach verticalState=" + verticalState + " tutorial=" + Tutorial._Step);
+        Debug.Log("=== Detach verticalState=" + verticalState + " tutorial=" + Tutorial.CurrentStep);
         if (verticalState != BallVerticalState.Attached)
             return;        
 
@@ -224,11 +224,11 @@ public class BallController2 : TTBehaviour
         }        
     }
 
-    void DetermineBounceVelocity(float hitRratio)
+    void DetermineBounceVelocity(float hitRatio)
     {
         data = dataHolder.generalData;
 
-        float ratio = Mathf.Abs(hitRratio);        
+        float ratio = Mathf.Abs(hitRatio);        
 
         // The base height is the previous bounce's vertical speed, clamped into the normal range.
         // The first bounce after StopBallMovement starts from 0 clamped.
@@ -242,16 +242,16 @@ public class BallController2 : TTBehaviour
             // Maps the hit ratio from -1..1 onto 0..1 for the horizontal range. For example, a
             // ratio of 0.5 gives 0.75. A centred hit (0) gets the full yVelocityAdd, and an edge
             // hit gets none.
-            float xratio2 = (hitRratio + 1) * 0.5f;
-            float yratio2 = (1 - ratio);
-            bounceVelocity.x = data.xVelocityRange.Lerp(xratio2);
-            bounceVelocity.y += data.yVelocityAdd.Lerp(yratio2);
+            float xRatio = (hitRatio + 1) * 0.5f;
+            float yRatio = (1 - ratio);
+            bounceVelocity.x = data.xVelocityRange.Lerp(xRatio);
+            bounceVelocity.y += data.yVelocityAdd.Lerp(yRatio);
         }
         else
         {                   
             // Off-centre hits take the extreme horizontal speed on the side they hit, and lose
             // yVelocityDec of height.
-            bounceVelocity.x = hitRratio > 0 ? data.xVelocityRange.max : data.xVelocityRange.min;
+            bounceVelocity.x = hitRatio > 0 ? data.xVelocityRange.max : data.xVelocityRange.min;
             bounceVelocity.y -= data.yVelocityDec;            
         }
 

@@ -62,7 +62,7 @@ namespace ObroVik
 		/// A count below perfectBouncesForCombo, including the 0 passed on run start, exit and
 		/// loss, leaves or stays out of combo mode.
 		/// </summary>
-		public void SetCombo(int bounceCount, bool isPerfect = false, bool ignoreBouncIndication=true)
+		public void SetCombo(int bounceCount, bool isPerfect = false, bool ignoreBounceIndication=true)
 		{
 			if(bounceCount >= dataHolder.generalData.perfectBouncesForCombo)
 			{
@@ -114,7 +114,7 @@ namespace ObroVik
 				rippleEffects.SetActive(false);
 			}
 
-			if(!ignoreBouncIndication)
+			if(!ignoreBounceIndication)
 			{
 				if(isPerfect)
 					spectrumManager.RequirePerfectIndication();

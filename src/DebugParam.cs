@@ -165,7 +165,7 @@ namespace ObroVik {
 		/// <summary>
 		/// Same format as ToString, applied to the default value.
 		/// </summary>
-		public string ToDefautString() {
+		public string ToDefaultString() {
 
 			if (type == ParamType.Vector2) {
 				return ((Vector2)defaultValue).x + "_" + ((Vector2)defaultValue).y;

@@ -25,7 +25,7 @@ namespace ObroVik
 
 		public float floorWidth = 40f;
 		int activeLines = 20;
-		float lineIinterval = 2f;
+		float lineInterval = 2f;
 		Queue<FloorLine> lines = new Queue<FloorLine>();
 		float firstPositionX;
 		float nextXForLineReposition;
@@ -55,12 +55,12 @@ namespace ObroVik
 			startPosition = linesParent.position;
 
 
-			lineIinterval = floorLinePrefab.GetComponent<FloorLine>().Width;
+			lineInterval = floorLinePrefab.GetComponent<FloorLine>().Width;
 			// Example: a width of 40 with lines 2 units wide gives 20 lines, centred by starting
 			// at -20.
-			activeLines = (int)(floorWidth/lineIinterval);
-			Debug.Log("Creating floor: width=" + floorWidth + " lines=" + activeLines + " interval=" + lineIinterval);
-			firstPositionX = lineIinterval*activeLines*-0.5f;
+			activeLines = (int)(floorWidth/lineInterval);
+			Debug.Log("Creating floor: width=" + floorWidth + " lines=" + activeLines + " interval=" + lineInterval);
+			firstPositionX = lineInterval*activeLines*-0.5f;
 
 			for(int i = 1; i < activeLines+1; i++)
 			{
@@ -73,10 +73,10 @@ namespace ObroVik
 
 			// Parallax jumps back by this amount, so it must be a whole number of line widths for
 			// the pattern to line up; light mode uses one width and normal mode uses five.
-			paralaxIntervalReset = lightMode ? lineIinterval : lineIinterval*5f;
+			paralaxIntervalReset = lightMode ? lineInterval : lineInterval*5f;
 			prevCameraX = cameraTransform.position.x;
 
-			Debug.Log("Paralax: speed=" + paralaxSpeed + " reset=" + paralaxIntervalReset + " lineIinterval=" + lineIinterval);
+			Debug.Log("Paralax: speed=" + paralaxSpeed + " reset=" + paralaxIntervalReset + " lineInterval=" + lineInterval);
 			isInitialized = true;
 		}
 
@@ -137,7 +137,7 @@ namespace ObroVik
 			var firstLine = lines.Dequeue();
 			lines.Enqueue(firstLine);
 			// Moves the oldest line one full row width ahead and puts it at the back of the queue.
-			var x = firstLine.transform.localPosition.x + activeLines*lineIinterval;
+			var x = firstLine.transform.localPosition.x + activeLines*lineInterval;
 			firstLine.Reposition(x);
 		}
 
@@ -159,7 +159,7 @@ namespace ObroVik
 				foreach(var l in linesList)
 				{
 					lines.Enqueue(l);
-					var x = firstPositionX + counter*lineIinterval;
+					var x = firstPositionX + counter*lineInterval;
 					l.Reposition(x);
 					counter ++;
 				}
@@ -172,7 +172,7 @@ namespace ObroVik
 		public override void OnRunEnter()
 		{
 			InitPositions();
-			nextXForLineReposition = lineIinterval;
+			nextXForLineReposition = lineInterval;
 			paralaxOffset = 0;
 			prevCameraX = cameraTransform.position.x;
 		}

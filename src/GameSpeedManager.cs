@@ -12,21 +12,21 @@ namespace ObroVik
         private float currentTimeScale = 1f;
 
         private float pausedTimeScale = 1f;
-        private float pausedFixedTimeScale = 1f;
+        private float pausedFixedDeltaTime = 1f;
         /// <summary>
         /// -1 marks the base step as not yet captured; it is read once, before any scaling, so
         /// later runs don't build on a scaled value.
         /// </summary>
-        private float baseFixedTimeScale = -1f;
+        private float baseFixedDeltaTime = -1f;
 
 
         public override void OnRunEnter()
         {
             graceTimeScale = dataHolder.generalData.gameSpeed;
 
-            if (baseFixedTimeScale == -1)
+            if (baseFixedDeltaTime == -1)
             {
-                baseFixedTimeScale = Time.fixedDeltaTime;
+                baseFixedDeltaTime = Time.fixedDeltaTime;
             }
 
             if (Tutorial.IsActive)
@@ -34,13 +34,13 @@ namespace ObroVik
                 // Tutorial runs start at half speed whatever gameSpeed is configured.
                 currentTimeScale = 0.5f;
                 Time.timeScale = currentTimeScale;
-                Time.fixedDeltaTime = baseFixedTimeScale * currentTimeScale;
+                Time.fixedDeltaTime = baseFixedDeltaTime * currentTimeScale;
             }
             else
             {
 				currentTimeScale = dataHolder.generalData.gameSpeed;
                 Time.timeScale = currentTimeScale;
-                Time.fixedDeltaTime = baseFixedTimeScale * currentTimeScale;
+                Time.fixedDeltaTime = baseFixedDeltaTime * currentTimeScale;
             }
 
         }
@@ -48,32 +48,32 @@ namespace ObroVik
         public override void OnRunPause()
         {
             pausedTimeScale = Time.timeScale;
-            pausedFixedTimeScale = Time.fixedDeltaTime;
+            pausedFixedDeltaTime = Time.fixedDeltaTime;
             // Pause and run end restore real time so menus animate normally; the saved values are
             // restored on resume or continue.
             Time.timeScale = 1f;
-            Time.fixedDeltaTime = baseFixedTimeScale;
+            Time.fixedDeltaTime = baseFixedDeltaTime;
         }
 
         public override void OnRunResume()
         {
             Time.timeScale = pausedTimeScale;
-            Time.fixedDeltaTime = pausedFixedTimeScale;
+            Time.fixedDeltaTime = pausedFixedDeltaTime;
         }
 
 
         public override void OnRunEnd()
         {
             pausedTimeScale = Time.timeScale;
-            pausedFixedTimeScale = Time.fixedDeltaTime;
+            pausedFixedDeltaTime = Time.fixedDeltaTime;
             Time.timeScale = 1f;
-            Time.fixedDeltaTime = baseFixedTimeScale;
+            Time.fixedDeltaTime = baseFixedDeltaTime;
         }
 
         public override void OnRunContinue()
         {
             Time.timeScale = pausedTimeScale;
-            Time.fixedDeltaTime = baseFixedTimeScale * pausedTimeScale;
+            Time.fixedDeltaTime = baseFixedDeltaTime * pausedTimeScale;
         }
 
         public void SetAttachTimeScale()
@@ -81,12 +81,12 @@ namespace ObroVik
             if (Tutorial.IsActive)
             {
                 Time.timeScale = dataHolder.generalData.tutorialAttachGameSpeed;
-                Time.fixedDeltaTime = baseFixedTimeScale * dataHolder.generalData.tutorialAttachGameSpeed;
+                Time.fixedDeltaTime = baseFixedDeltaTime * dataHolder.generalData.tutorialAttachGameSpeed;
             }
             else
             {
                 Time.timeScale = dataHolder.generalData.attachGameSpeed;
-                Time.fixedDeltaTime = baseFixedTimeScale * dataHolder.generalData.attachGameSpeed;
+                Time.fixedDeltaTime = baseFixedDeltaTime * dataHolder.generalData.attachGameSpeed;
             }
             
         }
@@ -100,7 +100,7 @@ namespace ObroVik
                 graceTimeScale = dataHolder.generalData.gameSpeed;
             }
             Time.timeScale = graceTimeScale;
-            Time.fixedDeltaTime = baseFixedTimeScale * graceTimeScale;
+            Time.fixedDeltaTime = baseFixedDeltaTime * graceTimeScale;
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace ObroVik
 			graceTimeScale = dataHolder.generalData.ftueGraceGameSpeed;
 
             Time.timeScale = graceTimeScale;
-            Time.fixedDeltaTime = baseFixedTimeScale * graceTimeScale;
+            Time.fixedDeltaTime = baseFixedDeltaTime * graceTimeScale;
         }
 
     }

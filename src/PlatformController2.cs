@@ -57,7 +57,7 @@ namespace ObroVik
         public Text horizontalStateText;
         public Text verticalStateText;
 
-        float platformPrevMagnitude;
+        float platformPrevY;
         int perfectBounceCount = 0;
         float lastHitRatio;
 
@@ -85,7 +85,7 @@ namespace ObroVik
             base.OnDestroy();
         }
 
-        void InputListener_TouchScreen(Vector3 obj)
+        void InputListener_TouchScreen(Vector3 position)
         {
             // Touches outside play, or ones the tutorial wants ignored, must not start
             // acceleration.
@@ -102,7 +102,7 @@ namespace ObroVik
             tutorial.TouchStarted();
         }
 
-        private void InputListener_HoldScreen(Vector3 obj)
+        private void InputListener_HoldScreen(Vector3 position)
         {
             // A finger already down when the tutorial stops ignoring touches is treated as a fresh
             // touch.
@@ -119,11 +119,11 @@ namespace ObroVik
             // release.
             if (mouseDown && tutorial.IsTutorialIgnoreTouch())
             {
-                InputListener_ReleaseScreen(obj);
+                InputListener_ReleaseScreen(position);
             }
         }
 
-        void InputListener_ReleaseScreen(Vector3 obj)
+        void InputListener_ReleaseScreen(Vector3 position)
         {
             mouseDown = false;
             if (horizontalState == PlatformHorizontalState.Accelerate || horizontalState == PlatformHorizontalState.MaxSpeed)
@@ -190,7 +190,7 @@ namespace ObroVik
             {
                 // The platform body is sinking under the ball; once its y rises again the bounce
                 // has bottomed out.
-                if (platformRB.transform.localPosition.y > platformPrevMagnitude)
+                if (platformRB.transform.localPosition.y > platformPrevY)
                     verticalState = PlatformVerticalState.HasBallMoveUp;
             }
             else if (verticalState == PlatformVerticalState.HasBallMoveUp)
@@ -231,7 +231,7 @@ namespace ObroVik
             platformColors.SetColors_Update();
 
             // Stored after movement so the next step compares against this step's height.
-            platformPrevMagnitude = platformRB.transform.localPosition.y;
+            platformPrevY = platformRB.transform.localPosition.y;
         }
 
         /// <summary>
@@ -251,12 +251,12 @@ namespace ObroVik
 
         public float BallHitPlatform(ContactPoint2D[] contacts)
         {
-            float xCordOfContact = CalcAverageContactPoint(contacts);
+            float xCoordOfContact = CalcAverageContactPoint(contacts);
 
             verticalState = PlatformVerticalState.HasBallMoveDown;
-            platformPrevMagnitude = platformRB.transform.localPosition.y;
+            platformPrevY = platformRB.transform.localPosition.y;
             //hitRatio is from -1 to 1 when the ball hit the platform center
-            lastHitRatio = (xCordOfContact - this.transform.position.x) / (centerWidth * 0.5f);
+            lastHitRatio = (xCoordOfContact - this.transform.position.x) / (centerWidth * 0.5f);
             // God mode halves the ratio so hits look nearer center; the perfect test below accepts
             // every hit anyway.
             if (dataHolder.generalData.godMode)
@@ -335,7 +335,7 @@ namespace ObroVik
             platformColors.SetColors_OnRunExit();
             horizontalState = PlatformHorizontalState.Static;
             verticalState = PlatformVerticalState.NoBall;
-            platformPrevMagnitude = 0;
+            platformPrevY = 0;
         }
 
         public override void OnRunEnd()

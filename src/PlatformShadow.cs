@@ -11,7 +11,7 @@ namespace ObroVik {
 
 		Vector3 initialPosition;
 		Vector3 initialAngles;
-		Vector3 intitialScale;
+		Vector3 initialScale;
 
 		public void Start() {
 
@@ -21,7 +21,7 @@ namespace ObroVik {
 			// Shadow width is the sum of the three segment x-scales, e.g. 1 + 3 + 1 gives 5.
 			scale.x = leftTransform.localScale.x + centerTransform.localScale.x + rightTransform.localScale.x;
 			imageTransform.localScale = scale;
-			intitialScale = scale;
+			initialScale = scale;
 		}
 
 		public void Update() {
@@ -63,7 +63,7 @@ namespace ObroVik {
 		void ResetShadow() {
 			transform.position = initialPosition;
 			imageTransform.localEulerAngles = initialAngles;
-			imageTransform.localScale = intitialScale;
+			imageTransform.localScale = initialScale;
 		}
 
 		public override void OnRunEnter() {

@@ -81,9 +81,9 @@ public class SceneLoader : Singleton<SceneLoader>
         OnSceneLoaded(sceneName);
     }
 
-    private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+    private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        _loadedScene = arg0;
+        _loadedScene = scene;
 
         SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
     }

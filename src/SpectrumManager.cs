@@ -13,10 +13,10 @@ namespace ObroVik {
 
 		public GameObject spectrumLinePrefab;
 		bool perfectIndicationRequired;
-		bool normalIndiationRequired;
+		bool normalIndicationRequired;
 
 		int activeLines = 20;
-		float lineIinterval = 2f;
+		float lineInterval = 2f;
 
 		int lastIndex;
 		float firstPositionX;
@@ -53,21 +53,21 @@ namespace ObroVik {
 			nextChangeTime = DateTime.Now;
 
 			// Line spacing equals a line's x-scale.
-			lineIinterval = spectrumLinePrefab.GetComponent<SpectrumLine>().Width;
+			lineInterval = spectrumLinePrefab.GetComponent<SpectrumLine>().Width;
 			numTiles = spectrumLinePrefab.GetComponent<SpectrumLine>().NumTiles + 1;
 
 			// Lines span spectrumWidth centered on the manager. Width 40 and spacing 2 give 20
 			// lines starting at -20.
-			activeLines = (int)(spectrumWidth / lineIinterval);
-			firstPositionX = lineIinterval * activeLines * -0.5f;
+			activeLines = (int)(spectrumWidth / lineInterval);
+			firstPositionX = lineInterval * activeLines * -0.5f;
 
 			// Runs activeLines times; lastIndex supplies the indices 1 to activeLines.
 			for (int i = 1; (i < activeLines + 1); i++) {
-				CreateAndPlaceFloorLine();
+				CreateAndPlaceSpectrumLine();
 			}
 
 			perfectIndicationRequired = false;
-			normalIndiationRequired = false;
+			normalIndicationRequired = false;
 
 			// Needs spectrumWidth of at least one spacing, otherwise the list is empty and First
 			// throws.
@@ -77,9 +77,9 @@ namespace ObroVik {
 			SetLineValues();
 
 			// The parallax wraps every five line spacings.
-			paralaxIntervalReset = lineIinterval * 5;
+			paralaxIntervalReset = lineInterval * 5;
 			prevCameraX = cameraTransform.position.x;
-			Debug.Log("Paralax: speed=" + paralaxSpeed + " reset=" + paralaxIntervalReset + " lineIinterval=" + lineIinterval);
+			Debug.Log("Paralax: speed=" + paralaxSpeed + " reset=" + paralaxIntervalReset + " lineInterval=" + lineInterval);
 
 
 
@@ -87,7 +87,7 @@ namespace ObroVik {
 
 
 
-		public void CreateAndPlaceFloorLine() {
+		public void CreateAndPlaceSpectrumLine() {
 
 			lastIndex++;
 
@@ -105,7 +105,7 @@ namespace ObroVik {
 
 			int counter = 0;
 			foreach (SpectrumLine line in lines) {
-				float distanceX = firstPositionX + counter * lineIinterval;
+				float distanceX = firstPositionX + counter * lineInterval;
 				line.Reposition(distanceX);
 				counter++;
 
@@ -129,7 +129,7 @@ namespace ObroVik {
 				nextChangeTime = DateTime.Now.AddSeconds(delay);
 				// A request is consumed by a single tick and then cleared.
 				perfectIndicationRequired = false;
-				normalIndiationRequired = false;
+				normalIndicationRequired = false;
 			}
 
 			if (!IsPlaying()) {
@@ -174,7 +174,7 @@ namespace ObroVik {
 				}
 				// Taken from the first line; every line comes from the same prefab.
 				remainingQuickRounds = firstLine.PerfectIndicationQuickRounds;
-			} else if (normalIndiationRequired) {
+			} else if (normalIndicationRequired) {
 				foreach (SpectrumLine line in lines) {
 					line.SetCenterValue();
 				}
@@ -225,7 +225,7 @@ namespace ObroVik {
 
 		public void RequireNormalIndication() {
 			if (!lightMode) {
-				normalIndiationRequired = true;
+				normalIndicationRequired = true;
 			}
 		}
 	}

@@ -278,9 +278,9 @@ public class TTAudioManager : TTBehaviour
         PlaySFX(clip);
     }
 
-    public void DoStopSFX(SoundId SoundId)
+    public void DoStopSFX(SoundId soundId)
     {
-        AudioClip clip = GetSound(SoundId);
+        AudioClip clip = GetSound(soundId);
         // Only a source that is playing this exact clip is stopped. Clearing its clip keeps later
         // lookups from matching it.
         var source = sfxAudioSources.FirstOrDefault(x => x.clip == clip && x.isPlaying);
@@ -380,13 +380,13 @@ public class TTAudioManager : TTBehaviour
         }
         // Takes the first idle source. When all sources are busy, the sound is dropped with a
         // warning.
-        var avilibleSource = sfxAudioSources.FirstOrDefault(x => !x.isPlaying);
-        if (avilibleSource != null)
+        var availableSource = sfxAudioSources.FirstOrDefault(x => !x.isPlaying);
+        if (availableSource != null)
         {
-            avilibleSource.loop = loop;
-            avilibleSource.volume = vol;
-            avilibleSource.clip = clip;
-            avilibleSource.Play();
+            availableSource.loop = loop;
+            availableSource.volume = vol;
+            availableSource.clip = clip;
+            availableSource.Play();
         }
         else
         {

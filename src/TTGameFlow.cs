@@ -56,7 +56,7 @@ namespace ObroVik {
         public MenuState menuState;
         public MenuState menuStateBeforeNoInternet;
 
-        bool extraLiveUsedInRun;
+        bool extraLifeUsedInRun;
 
         public int allowedRevives;
         public int offeredRevives;
@@ -113,8 +113,8 @@ namespace ObroVik {
             List<System.Action<RunEvent>> list = new List<System.Action<RunEvent>>();
             foreach (System.Action<RunEvent> action in flowEventListeners)
                 list.Add(action);
-            foreach (System.Action<RunEvent> action2 in list)
-                action2(eventType);
+            foreach (System.Action<RunEvent> listener in list)
+                listener(eventType);
             list.Clear();
         }
 
@@ -135,7 +135,7 @@ namespace ObroVik {
         public void EnterRun() {
             Log("ENTER RUN");
             state = GameState.StartPlay;
-            extraLiveUsedInRun = false;
+            extraLifeUsedInRun = false;
             allowedRevives = dataHolder.generalData.allowedRevives;
             usedRevives = 0;
             offeredRevives = 0;

@@ -88,7 +88,7 @@ namespace ObroVik {
         public static event Action OnSettingsClosed = () => { };
         
         private bool exitFromPause;
-        private bool startRunAfterInstertitial;
+        private bool startRunAfterInterstitial;
         private bool reviveHudWasDisplayed;
         private int scoreRecord;
         private bool recordReachedInRun = false;
@@ -297,7 +297,7 @@ namespace ObroVik {
         /// given percentage of the best score, truncated. For example, with 40 percent and a best
         /// of 257, the bar is (int)(0.4 * 257) = 102.
         /// </summary>
-        public bool IsReviveThreasholdPassed()
+        public bool IsReviveThresholdPassed()
         {
             int scoreInRun = GetStatValueInRun("Score");
             if (scoreInRun < dataHolder.generalData.reviveMinScoreRequirement)
@@ -359,9 +359,9 @@ namespace ObroVik {
                 psdk.LogEventAdShow();
             }
 
-            if (startRunAfterInstertitial)
+            if (startRunAfterInterstitial)
             {
-                startRunAfterInstertitial = false;
+                startRunAfterInterstitial = false;
                 gameFlow.EnterRun();
             }
             else {
@@ -539,7 +539,7 @@ namespace ObroVik {
             // meets the threshold, the player is past the grace bounces, a rewarded video is ready
             // and there is a connection. The false argument means a failed connection check shows
             // no notice.
-            if (gameFlow.IsReviveAllowed && IsReviveThreasholdPassed() && GetStatValueTotal("BouncesAfterTutorial") >= dataHolder.generalData.graceBounces && psdk.IsRVReady() && CheckConnection(false)) {
+            if (gameFlow.IsReviveAllowed && IsReviveThresholdPassed() && GetStatValueTotal("BouncesAfterTutorial") >= dataHolder.generalData.graceBounces && psdk.IsRVReady() && CheckConnection(false)) {
                  pauseButton.SetActive(false);
                  reviveHud.SetActive(true);
                  gameFlow.menuState = TTGameFlow.MenuState.ReviveCount;
@@ -807,7 +807,7 @@ namespace ObroVik {
         public IEnumerator HandleReturnFromBackgroundRestartAppCoro() {
             Debug.Log("HandleReturnFromBackgroundRestartApp state=" + gameFlow.menuState);
             gameFlow.restartAppIsActive = true;
-            startRunAfterInstertitial = false;
+            startRunAfterInterstitial = false;
             reviveCounter.StopCount();
             Debug.Log("HandleReturnFromBackgroundRestartApp splashResetHud activated");
             splashResetHud.SetActive(true);

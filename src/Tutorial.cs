@@ -30,8 +30,8 @@ namespace ObroVik
 		}
 
 		/// <summary>
-		/// Static, so GameSpeedManager and others read the same step through _Step without holding
-		/// a reference.
+		/// Static, so GameSpeedManager and others read the same step through CurrentStep without
+		/// holding a reference.
 		/// </summary>
 		static Step step = Step.Inactive;
 
@@ -55,7 +55,7 @@ namespace ObroVik
 
 		bool hideBanner;
 
-		public static Step _Step
+		public static Step CurrentStep
 		{
 			get { return step; }
 		}
@@ -401,8 +401,8 @@ namespace ObroVik
 			step4TapText.SetActive(false);
 			hintBG.SetActive(false);
 
-			// Complete survives the exit so _Step still reports it after the run; any unfinished
-			// step resets to Inactive.
+			// Complete survives the exit so CurrentStep still reports it after the run; any
+			// unfinished step resets to Inactive.
 			if(step != Step.Complete)
 			{
 				step = Step.Inactive;
